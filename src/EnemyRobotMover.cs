@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EnemyRobotMover : MonoBehaviour
+{
+    public Animator animator;
+
+    void Awake() {
+        animator = GetComponent<Animator>();
+    }
+}
