@@ -352,7 +352,7 @@ public static class EngineLoop
         foreach (var agent in Live<AI.NavMeshAgent>()) {
             if (agent.enabled) agent.Walk(0.02f);
         }
-        // Both colliders taken as spheres.
+        // Triggers, both colliders taken as spheres.
         var colliders = Live<Collider>();
         foreach (var trigger in colliders) {
             var now = colliders.Where(c => trigger.enabled && trigger.isTrigger && c != trigger && c.enabled
@@ -361,7 +361,7 @@ public static class EngineLoop
             trigger.touching = now;
         }
         Each("Update");
-        // Also on a disabled behaviour or an inactive object, as in Unity.
+        // Invokes fire on a disabled behaviour or an inactive object too, as in Unity.
         invokes.RemoveAll(i => i.by.destroyed);
         foreach (var due in invokes.Where(i => i.at <= Time.time).ToList()) {
             if (due.repeat < 0) invokes.Remove(due); else due.at += due.repeat;
