@@ -60,7 +60,7 @@ public class EnemyRobotShooter : MonoBehaviour
     }
     public void WalkingWayPoints() {
         if (!eFG.dead) {
-            playerTarget = GameManager.instance.activePlayer.transform.GetChild(1);
+            if (GameManager.instance.activePlayer != null) playerTarget = GameManager.instance.activePlayer.transform.GetChild(1);
             // The detection sphere is switched on only once, the first time this runs after the
             // game has started.
             if (!eFG.dead && !sphereColl.enabled && GameManager.instance.gameStarted && sphereOnce) {

@@ -24,6 +24,7 @@ public class RobotTests
 
         // The sphere is switched on once only; at 12 s the robot is within 30 units of its waypoint.
         sphere.enabled = false;
+        game.activePlayer = null;
         EngineLoop.Run(9f);
         Assert.False(sphere.enabled);
         Assert.True(Vector3.Distance(robot.transform.position, points.GetChild(0).position) < 30);
