@@ -80,7 +80,7 @@ public class EnemyFireGroundedRobot : MonoBehaviour
                 eRS.eRM.animator.SetTrigger("Dead");
                 eRS.eRM.enabled = false;
                 eRS.agent.enabled = false;
-                this.enabled = false; ;
+                this.enabled = false;
 
                 GameManager.instance.uiMan.AddKills(destroyPoints);
 
@@ -95,7 +95,7 @@ public class EnemyFireGroundedRobot : MonoBehaviour
 
                 mainCanvas.SetActive(false);
 
-                if ((anim != null) == true)
+                if (anim != null)
                 {
                     Invoke("DisableComplete", 3);
                 }

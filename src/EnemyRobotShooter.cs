@@ -146,7 +146,7 @@ public class EnemyRobotShooter : MonoBehaviour
     }
     public void EnemyShoot() {
         if (!eFG.dead) {
-            GameObject bullet = Instantiate(bulletParticle, bulletSpawnPoint.position, bulletSpawnPoint.rotation) as GameObject;
+            Instantiate(bulletParticle, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
             _audioSource.PlayOneShot(gunSound);
         }
     }
