@@ -140,14 +140,14 @@ public class EnemyFireGrounded1 : MonoBehaviour
                 }
             }
 
-            Transform go = Instantiate(ragdollDummy, transform.position, transform.rotation);
+            Transform ragdoll = Instantiate(ragdollDummy, transform.position, transform.rotation);
             // The ragdoll is removed after 5 seconds and the blast after 1.
-            Destroy(go.gameObject, 5);
+            Destroy(ragdoll.gameObject, 5);
             GetComponent<bl_MiniMapItem>().HideItem();
             mainCanvas.SetActive(false);
             if (blast) {
-                GameObject go1 = Instantiate(blast, transform.position, transform.rotation);
-                Destroy(go1, 1);
+                GameObject blastInstance = Instantiate(blast, transform.position, transform.rotation);
+                Destroy(blastInstance, 1);
             }
         }
     }
